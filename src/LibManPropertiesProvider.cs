@@ -141,9 +141,9 @@ namespace PELTELOR.ElreVia.LibraryDependencyInspection
                         {
                             supportProperty.RemoveResolution(plmi.PlaceholderName);
                         }
-
-                        supportProperty.SetNewResolution(plmi.PlaceholderName, availableResolver.Value.ResolutionInfos.Single(resInfo => string.Equals(resInfo.Placeholder, plmi.PlaceholderName)).ResolutionInfo.ToString("G", null));
                     }
+
+                    supportProperty.SetNewResolution(plmi.PlaceholderName, availableResolver.Value.ResolutionInfos.Single(resInfo => string.Equals(resInfo.Placeholder, plmi.PlaceholderName)).ResolutionInfo.ToString("G", null));
                 }
             }
         }
