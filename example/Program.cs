@@ -29,7 +29,7 @@ namespace Example
             var provider = new LibManPropertiesProvider();
             var resolutions = new Dictionary<string, IFormattable> { ["Common"] = new Version(3, 5, 19, 0), ["Utilities"] = new Version(1, 2, 0, 0) };
             provider.RegisterPlaceholderProvider(new InspectionRegistration(resolutions));
-            Console.WriteLine("Registered resolutions: Common -> 3.5.19.0, Utilities -> 1.2.0.0");
+            Console.WriteLine("Registered resolutions: " + string.Join(", ", resolutions.Select(kv => kv.Key + " -> " + kv.Value)));
 
             s_libManGuid = s_objectMgr.AddObject(ProjectHandle, Guid.Empty, s_libMan);
             Commit("Added placeholder libraries Common, Utilities, Motion", () =>
