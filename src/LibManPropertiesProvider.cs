@@ -157,6 +157,7 @@ namespace PELTELOR.ElreVia.LibraryDependencyInspection
         {
             Guard.NotNull(mos, "mos");
             var tyToRemove = new List<Guid>();
+            var resolutionsToRemove = new List<KeyValuePair<Guid, string>>();
             foreach (var stPlaceholder in redirectedPlaceholders)
             {
                 foreach (var registeredResolver in mos.Properties.OfType<ILibraryDependencyInspectionProperty>())
@@ -164,6 +165,7 @@ namespace PELTELOR.ElreVia.LibraryDependencyInspection
                     if (registeredResolver.PlaceholderResolution.ContainsKey(stPlaceholder))
                     {
                         registeredResolver.RemoveResolution(stPlaceholder);
+                        resolutionsToRemove.Add(new KeyValuePair<Guid, string>(Helper.TypeGuid(registeredResolver.GetType()), stPlaceholder));
                     }
 
                     if (registeredResolver.PlaceholderResolution.Count == 0 && !tyToRemove.Contains(Helper.TypeGuid(registeredResolver.GetType())))
@@ -185,6 +187,7 @@ namespace PELTELOR.ElreVia.LibraryDependencyInspection
                         if (!allLibManItems.Any(lmi => lmi is IPlaceholderLibManItem plmi && plmi.PlaceholderName == stPlaceholder))
                         {
                             registeredResolver.RemoveResolution(stPlaceholder);
+                            resolutionsToRemove.Add(new KeyValuePair<Guid, string>(Helper.TypeGuid(registeredResolver.GetType()), stPlaceholder));
                             if (registeredResolver.PlaceholderResolution.Count == 0 && !tyToRemove.Contains(Helper.TypeGuid(registeredResolver.GetType())))
                             {
                                 tyToRemove.Add(Helper.TypeGuid(registeredResolver.GetType()));
@@ -193,15 +196,26 @@ namespace PELTELOR.ElreVia.LibraryDependencyInspection
                     }
             }
 
-            // Object is opened for modification only when at least one property must be removed.
-            if (tyToRemove.Count != 0)
+            // Object is opened for modification only when at least one resolution or property must
+            // be removed; nothing changes if it cannot be opened.
+            if (tyToRemove.Count != 0 || resolutionsToRemove.Count != 0)
             {
                 var mo = APEnvironment.ObjectMgr.GetObjectToModify(mos.ProjectHandle, mos.ObjectGuid);
-                using (new CommitWrapper(mo))
+                if (mo != null && mo.IsToModify)
                 {
-                    foreach (var ty in tyToRemove)
+                    using (new CommitWrapper(mo))
                     {
-                        mo.RemoveProperty(ty);
+                        // Removals above changed only the stub's properties, which are not
+                        // committed, so they are repeated on the modifiable object.
+                        foreach (var res in resolutionsToRemove)
+                        {
+                            ((ILibraryDependencyInspectionProperty)mo.GetProperty(res.Key)).RemoveResolution(res.Value);
+                        }
+
+                        foreach (var ty in tyToRemove)
+                        {
+                            mo.RemoveProperty(ty);
+                        }
                     }
                 }
             }

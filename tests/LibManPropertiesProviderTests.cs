@@ -102,12 +102,15 @@ namespace Tests
         [Fact]
         public void RedirectedAndRemovedPlaceholdersLoseTheirResolutionAndAnEmptyPropertyIsRemoved()
         {
-            using var provider = Provider(new() { ["A"] = new Version(1, 0), ["B"] = new Version(2, 0) });
-            Commit(() => { _libMan.AddPlaceholderLibrary("A"); _libMan.AddPlaceholderLibrary("B"); });
+            using var provider = Provider(new() { ["A"] = new Version(1, 0), ["B"] = new Version(2, 0), ["C"] = new Version(3, 0) });
+            Commit(() => { _libMan.AddPlaceholderLibrary("A"); _libMan.AddPlaceholderLibrary("B"); _libMan.AddPlaceholderLibrary("C"); });
             Commit(() => _libMan.RedirectPlaceholder("A"));
-            Assert.Equal(new Dictionary<string, string> { ["B"] = "2.0" }, Resolutions());
+            Assert.Equal(new Dictionary<string, string> { ["B"] = "2.0", ["C"] = "3.0" }, Resolutions());
 
             Commit(() => _libMan.RemovePlaceholderLibrary("B"));
+            Assert.Equal(new Dictionary<string, string> { ["C"] = "3.0" }, Resolutions());
+
+            Commit(() => _libMan.RemovePlaceholderLibrary("C"));
             Assert.Null(Resolutions());
         }
 

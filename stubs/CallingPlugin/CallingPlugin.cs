@@ -9,7 +9,7 @@ using PELTELOR.ElreVia.LibraryDependencyInspection;
 namespace CallingPlugin
 {
     [TypeGuid("{0B3E2C41-7D58-4A6F-9E12-5C8A1D4F6B23}")]
-    public class InspectionProperty : ILibraryDependencyInspectionProperty
+    public class InspectionProperty : ILibraryDependencyInspectionProperty, ICloneable
     {
         private readonly Dictionary<string, string> _resolutions = new Dictionary<string, string>();
 
@@ -18,6 +18,14 @@ namespace CallingPlugin
         public void RemoveResolution(string placeholder) => _resolutions.Remove(placeholder);
 
         public void SetNewResolution(string placeholder, string resolution) => _resolutions.Add(placeholder, resolution);
+
+        public object Clone()
+        {
+            var copy = new InspectionProperty();
+            foreach (var kv in _resolutions)
+                copy.SetNewResolution(kv.Key, kv.Value);
+            return copy;
+        }
     }
 
     public record PlaceholderResolutionInfo(string Placeholder, IFormattable ResolutionInfo) : IPlaceholderResolutionInfo;

@@ -85,8 +85,8 @@ namespace PELTELOR.ElreVia.Core.Objects
     }
 
     /// <summary>
-    /// One object with its place in the project and its properties; the stub, the object to read
-    /// and the object to modify are this same instance.
+    /// One object with its place in the project and its properties; the object to read and the
+    /// object to modify are this same instance, a stub is a snapshot of it.
     /// </summary>
     internal class MetaObject : IMetaObject, IMetaObjectStub
     {
@@ -100,6 +100,20 @@ namespace PELTELOR.ElreVia.Core.Objects
             ParentObjectGuid = parentObjectGuid;
             Object = obj;
             obj.MetaObject = this;
+        }
+
+        /// <summary>
+        /// The snapshot holds copies of the properties, which must be ICloneable, so changes to
+        /// them are not committed.
+        /// </summary>
+        private MetaObject(MetaObject original)
+        {
+            ProjectHandle = original.ProjectHandle;
+            ObjectGuid = original.ObjectGuid;
+            ParentObjectGuid = original.ParentObjectGuid;
+            Object = original.Object;
+            _subObjectGuids.AddRange(original._subObjectGuids);
+            _properties.AddRange(original._properties.Select(p => (IObjectProperty)((ICloneable)p).Clone()));
         }
 
         public int ProjectHandle { get; }
@@ -125,6 +139,8 @@ namespace PELTELOR.ElreVia.Core.Objects
         public void RemoveProperty(Guid typeGuid) => _properties.Remove(GetProperty(typeGuid));
 
         internal void AddSubObject(Guid objectGuid) => _subObjectGuids.Add(objectGuid);
+
+        internal MetaObject Snapshot() => new MetaObject(this);
     }
 
     public class ObjectManager : IObjectManager13
@@ -145,7 +161,7 @@ namespace PELTELOR.ElreVia.Core.Objects
             return mo.ObjectGuid;
         }
 
-        public IMetaObjectStub GetMetaObjectStub(int nProjectHandle, Guid objectGuid) => Find(nProjectHandle, objectGuid);
+        public IMetaObjectStub GetMetaObjectStub(int nProjectHandle, Guid objectGuid) => Find(nProjectHandle, objectGuid)?.Snapshot();
 
         public IMetaObject GetObjectToRead(int nProjectHandle, Guid objectGuid) => Find(nProjectHandle, objectGuid);
 
