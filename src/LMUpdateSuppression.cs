@@ -15,10 +15,9 @@ namespace PELTELOR.ElreVia.LibraryDependencyInspection
 
         internal LMUpdateSuppression()
         {
-            var eng5 = APEnvironment.Engine as IEngine5;
-            if (eng5 != null)
+            _engine5 = APEnvironment.Engine as IEngine5;
+            if (_engine5 != null)
             {
-                _engine5 = eng5;
                 _engine5.BeginSuppressUpdateLanguageModel();
             }
         }
