@@ -160,37 +160,37 @@ namespace PELTELOR.ElreVia.LibraryDependencyInspection
             var resolutionsToRemove = new List<KeyValuePair<Guid, string>>();
             foreach (var stPlaceholder in redirectedPlaceholders)
             {
-                foreach (var registeredResolver in mos.Properties.OfType<ILibraryDependencyInspectionProperty>())
+                foreach (var inspectionProperty in mos.Properties.OfType<ILibraryDependencyInspectionProperty>())
                 {
-                    if (registeredResolver.PlaceholderResolution.ContainsKey(stPlaceholder))
+                    if (inspectionProperty.PlaceholderResolution.ContainsKey(stPlaceholder))
                     {
-                        registeredResolver.RemoveResolution(stPlaceholder);
-                        resolutionsToRemove.Add(new KeyValuePair<Guid, string>(Helper.TypeGuid(registeredResolver.GetType()), stPlaceholder));
+                        inspectionProperty.RemoveResolution(stPlaceholder);
+                        resolutionsToRemove.Add(new KeyValuePair<Guid, string>(Helper.TypeGuid(inspectionProperty.GetType()), stPlaceholder));
                     }
 
-                    if (registeredResolver.PlaceholderResolution.Count == 0 && !tyToRemove.Contains(Helper.TypeGuid(registeredResolver.GetType())))
+                    if (inspectionProperty.PlaceholderResolution.Count == 0 && !tyToRemove.Contains(Helper.TypeGuid(inspectionProperty.GetType())))
                     {
-                        tyToRemove.Add(Helper.TypeGuid(registeredResolver.GetType()));
+                        tyToRemove.Add(Helper.TypeGuid(inspectionProperty.GetType()));
                     }
                 }
             }
 
-            foreach (var registeredResolver in mos.Properties.OfType<ILibraryDependencyInspectionProperty>())
+            foreach (var inspectionProperty in mos.Properties.OfType<ILibraryDependencyInspectionProperty>())
             {
                 // Keys are copied first because RemoveResolution changes the dictionary being
                 // enumerated.
-                var placeholdersInLibraryManager = new List<string>(registeredResolver.PlaceholderResolution.Keys);
+                var resolvedPlaceholders = new List<string>(inspectionProperty.PlaceholderResolution.Keys);
 
-                if (placeholdersInLibraryManager.Any())
-                    foreach (var stPlaceholder in placeholdersInLibraryManager)
+                if (resolvedPlaceholders.Any())
+                    foreach (var stPlaceholder in resolvedPlaceholders)
                     {
                         if (!allLibManItems.Any(lmi => lmi is IPlaceholderLibManItem plmi && plmi.PlaceholderName == stPlaceholder))
                         {
-                            registeredResolver.RemoveResolution(stPlaceholder);
-                            resolutionsToRemove.Add(new KeyValuePair<Guid, string>(Helper.TypeGuid(registeredResolver.GetType()), stPlaceholder));
-                            if (registeredResolver.PlaceholderResolution.Count == 0 && !tyToRemove.Contains(Helper.TypeGuid(registeredResolver.GetType())))
+                            inspectionProperty.RemoveResolution(stPlaceholder);
+                            resolutionsToRemove.Add(new KeyValuePair<Guid, string>(Helper.TypeGuid(inspectionProperty.GetType()), stPlaceholder));
+                            if (inspectionProperty.PlaceholderResolution.Count == 0 && !tyToRemove.Contains(Helper.TypeGuid(inspectionProperty.GetType())))
                             {
-                                tyToRemove.Add(Helper.TypeGuid(registeredResolver.GetType()));
+                                tyToRemove.Add(Helper.TypeGuid(inspectionProperty.GetType()));
                             }
                         }
                     }
