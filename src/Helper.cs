@@ -40,10 +40,10 @@ namespace PELTELOR.ElreVia.LibraryDependencyInspection
             var info = APEnvironment.ObjectMgr.GetMetaObjectStub(nProj, gdParent);
             foreach (var subguid in info.SubObjectGuids)
             {
-                var info2 = APEnvironment.ObjectMgr.GetMetaObjectStub(nProj, subguid);
-                if (typeof(T).IsAssignableFrom(info2.ObjectType))
+                var subInfo = APEnvironment.ObjectMgr.GetMetaObjectStub(nProj, subguid);
+                if (typeof(T).IsAssignableFrom(subInfo.ObjectType))
                 {
-                    var obj = APEnvironment.ObjectMgr.GetObjectToRead(nProj, info2.ObjectGuid);
+                    var obj = APEnvironment.ObjectMgr.GetObjectToRead(nProj, subInfo.ObjectGuid);
                     // Children whose object cannot be read, or is not a T, are skipped silently.
                     if (obj?.Object is T t)
                         yield return t;
